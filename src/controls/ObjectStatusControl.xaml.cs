@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,6 +12,23 @@ namespace iPropertyBagExplorer.controls
     public ObjectStatusControl()
     {
       InitializeComponent();
+      this.DataContextChanged += ObjectStatusControl_DataContextChanged;
+    }
+
+    /// <summary>
+    /// With every filter on, StatusMessages hands back the same plain list, so the grid is
+    /// refreshed each time the view model raises it.
+    /// </summary>
+    private void ObjectStatusControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+      if (e.OldValue is INotifyPropertyChanged oldModel) oldModel.PropertyChanged -= StatusModel_PropertyChanged;
+      if (e.NewValue is INotifyPropertyChanged newModel) newModel.PropertyChanged += StatusModel_PropertyChanged;
+    }
+
+    private void StatusModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == null || e.PropertyName == "StatusMessages")
+        this.Dispatcher.BeginInvoke(new Action(() => this.listBoxMessages.Items.Refresh()));
     }
 
     /// <summary>

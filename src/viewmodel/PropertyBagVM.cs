@@ -12,14 +12,13 @@ namespace iPropertyBagExplorer.viewmodel {
     using System.Linq;
     using System.IO;
     using System.Linq.Expressions;
+    using System.Text.RegularExpressions;
     using System.Threading.Tasks;
     using System.Windows.Input;
     using System.Windows.Threading;
     using System.Xml.Linq;
 
     public delegate void SelectedDataItemChangedHandler(object sender, ObjProperty item);
-    public delegate void SelectedBagItemChangedHandler(object sender, PropertyBagItemVM item);
-    public delegate void ViewModeChangedHandler(object sender, BagViewMode item);
     public class PropertyBagVM : XObjectNotifier {
 
 
@@ -148,9 +147,6 @@ namespace iPropertyBagExplorer.viewmodel {
         public String ExportToXmlFilePath {
             get { return _exportFilePath; }
             set {
-                // Choosing the same export path twice in a row does not export again, because the
-                // setter returns early on an equal value.
-                if (value == _exportFilePath) return;
                 _exportFilePath = value;
                 // Setting the path performs the export at once; _exportJson is true only while
                 // ExportToJsonCommand runs its dialog, so the format is chosen by which command
@@ -381,10 +377,9 @@ namespace iPropertyBagExplorer.viewmodel {
         private static bool IsXmlFileExtension(string extension) {
             if (String.IsNullOrEmpty(extension)) return false;
             string[] exts = _fileXmlExtensions.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries);
-            // Matching is an exact case-insensitive comparison against each pattern including its
-            // "*", so an extension like ".xml" does not match "*.xml" and wildcards such as
-            // "*.ds?" are not expanded here.
-            return exts.FirstOrDefault(s => s.ToLower() == extension.ToLower()) != null;
+            // Each pattern drops its leading "*" and matches the whole extension case-insensitively,
+            // "?" standing for one character, so ".dsv" fits "*.ds?".
+            return exts.Any(s => Regex.IsMatch(extension, "^" + Regex.Escape(s.TrimStart('*')).Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase));
         }
 
         protected async Task<bool> LoadSelectedFile() {

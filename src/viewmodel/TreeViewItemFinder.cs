@@ -16,7 +16,7 @@ namespace iPropertyBagExplorer.viewmodel {
             // exists before it is brought into view; a top-level item falls back to the tree view
             // itself.
             var itemsControl = BringTreeViewItemIntoView(treeView, item.ParentItem)??(ItemsControl)treeView;
-            return BringItemIntoView(itemsControl as ItemsControl, item);
+            return iPropertyBagExplorer.controls.UiTools.BringItemIntoView(itemsControl as ItemsControl, item);
         }
 
         private static T FindVisualChild<T>(this Visual visual) where T : Visual {

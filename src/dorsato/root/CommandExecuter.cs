@@ -24,6 +24,14 @@ namespace dorsato.root
         {
         }
 
+        /// <summary>
+        /// Executes the given Action when canExecute returns true. Executes synchronously.
+        /// </summary>
+        public CommandExecuter(Action execute, Func<bool> canExecute)
+            : this(execute, canExecute, false, Dispatcher.CurrentDispatcher, null)
+        {
+        }
+
         private bool _async = false;
 
         /// <summary>
