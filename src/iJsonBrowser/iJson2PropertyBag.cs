@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using dorsato.ToolBox;
 using Newtonsoft.Json;
@@ -13,8 +14,11 @@ namespace iJsonBrowser
     {
         public static PropertyBag ParseJsonString(string json)
         {
-            // Dates stay text, as written.
-            var token = JsonConvert.DeserializeObject<JToken>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+            // Dates stay text, as written. JToken.ReadFrom refuses text that ends early, and the
+            // reads after it refuse any text after the end.
+            var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None };
+            var token = JToken.ReadFrom(reader);
+            while (reader.Read()) { }
             if (!(token is JObject || token is JArray)) throw new JsonException("The JSON text holds no object or array");
             return ToBag(token);
         }

@@ -80,6 +80,8 @@ namespace iPropertyBagExplorer.viewmodel
                 if (this._node.HasChildren) return;
                 this._node.Value = value;
                 this.NotifyPropertyChanged(() => StringValue);
+                this.NotifyPropertyChanged(() => XmlString);
+                this.NotifyPropertyChanged(() => JsonString);
 
             }
         }

@@ -257,6 +257,8 @@ namespace iPropertyBagExplorer.viewmodel {
                 NotifyPropertyChanged(() => Root.Children);
                 NotifyPropertyChanged(() => SelectedItem);
                 NotifyPropertyChanged(() => XmlString);
+                NotifyPropertyChanged(() => JsonString);
+                NotifyPropertyChanged(() => SourceJsonString);
                 // Listeners are told the selection is now null even when nothing was selected
                 // before.
                 if (SelectedItemChanged != null) SelectedItemChanged(this, _selectedItem);

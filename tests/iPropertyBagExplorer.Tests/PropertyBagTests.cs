@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Xml;
 using System.Xml.Linq;
 using dorsato.ToolBox;
 using iJsonBrowser;
+using iPropertyBagExplorer.Search;
 using iPropertyBagExplorer.viewmodel;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -79,6 +81,8 @@ namespace iPropertyBagExplorer.Tests
         {
             Assert.ThrowsAny<Exception>(() => iJson2PropertyBag.ParseJsonString("{\"a\":"));
             Assert.ThrowsAny<Exception>(() => iJson2PropertyBag.ParseJsonString("42"));
+            Assert.ThrowsAny<Exception>(() => iJson2PropertyBag.ParseJsonString("{\"a\": [1, 2"));
+            Assert.ThrowsAny<Exception>(() => iJson2PropertyBag.ParseJsonString("[1,2"));
         }
 
         [Fact]
@@ -149,10 +153,13 @@ namespace iPropertyBagExplorer.Tests
         {
             PropertyBagVM vm = JsonBag(Json);
             PropertyBagItemVM name = Child(vm.Root, "name");
+            var raised = new List<string>();
+            name.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
 
             name.StringValue = "edited";
             Child(vm.Root, "list").StringValue = "ignored";
 
+            Assert.Contains("XmlString", raised);
             Assert.Equal("<name>edited</name>", name.XmlString);
             Assert.Contains("<name>edited</name>", vm.XmlString);
             Assert.NotNull(Child(vm.Root, "list").Children);
@@ -173,6 +180,20 @@ namespace iPropertyBagExplorer.Tests
         }
 
         [Fact]
+        public void ExportToJson_WritesTheEditedBag_AndAddsASuccessMessage()
+        {
+            PropertyBagVM vm = JsonBag(Json);
+            Child(vm.Root, "name").StringValue = "edited";
+            string path = Path.Combine(_dir, "export.json");
+
+            typeof(PropertyBagVM).GetField("_exportJson", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, true);
+            vm.ExportToXmlFilePath = path;
+
+            Assert.True(JToken.DeepEquals(JToken.Parse(Json.Replace("\"x\"", "\"edited\"")), JToken.Parse(File.ReadAllText(path))));
+            Assert.Equal("Property bag saved to '" + path + "' ok", vm.Status.StatusMessages.Single().Message);
+        }
+
+        [Fact]
         public void ExportToXml_EncodesNamesThatXmlForbids()
         {
             PropertyBagVM vm = JsonBag("{\"first name\":\"Ann\",\"2nd\":[true]}");
@@ -190,10 +211,15 @@ namespace iPropertyBagExplorer.Tests
         public void JsonString_ParsedAgain_GivesTheSameTree()
         {
             PropertyBagVM vm = JsonBag(Json);
+            var raised = new List<string>();
+            vm.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
 
             Assert.True(JToken.DeepEquals(JToken.Parse(Json), JToken.Parse(vm.JsonString)));
             Assert.Equal(vm.JsonString, JsonBag(vm.JsonString).JsonString);
             Assert.True(JToken.DeepEquals(JToken.Parse("{\"n\":5}"), JToken.Parse(Child(vm.Root, "n").JsonString)));
+            vm.Container = JsonBag("[1]").Container;
+            Assert.Contains("JsonString", raised);
+            Assert.Contains("SourceJsonString", raised);
         }
 
         [Fact]
@@ -222,6 +248,25 @@ namespace iPropertyBagExplorer.Tests
             {
                 vm.ViewMode = BagViewMode.viewAll;
             }
+        }
+
+        private class Person
+        {
+            public string Name { get; set; }
+            public string City { get; set; }
+        }
+
+        [Fact]
+        public void TextSearchFinder_KeepsItemsWhosePropertiesMatchTheScope_AndExcludePropertyTakesOneOut()
+        {
+            var ann = new Person { Name = "Ann", City = "Oslo" };
+            var bob = new Person { Name = "Bob", City = "Antwerp" };
+            var dan = new Person { Name = "Dan", City = "Rome" };
+            var finder = new TextSearchFinder<Person>(TextSearchMatchScope.StartsWith, "an");
+
+            Assert.Equal(new[] { ann, bob }, finder.FindItems(new[] { ann, bob, dan }));
+            finder.ExcludeProperty("City");
+            Assert.Equal(new[] { ann }, finder.FindItems(new[] { ann, bob, dan }));
         }
     }
 }
