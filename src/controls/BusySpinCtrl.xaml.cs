@@ -28,8 +28,8 @@ namespace iPropertyBagExplorer.controls
         // A missing key or a resource of another type ends the handler without effect.
         Storyboard storyboard = this.FindResource("StoryboardSpin") as Storyboard;
         if (storyboard == null) return;
-        // Only Visible starts the storyboard; Hidden and Collapsed both stop it.
-        if (this.Visibility == System.Windows.Visibility.Visible)
+        // Only a control that can be seen, its parents included, starts the storyboard.
+        if (this.IsVisible)
           storyboard.Begin();
         else
           storyboard.Stop();

@@ -56,9 +56,9 @@ namespace iPropertyBagExplorer.controls
         return treeItem;
       }
 
-      // treeItem was looked up before scrolling, so it stays null if no container existed then.
+      // The container is looked up again after scrolling, as it may only exist from then on.
       virtualizingStackPanel.BringIndexIntoViewPublic(index);
-      return treeItem;
+      return (TreeViewItem)container.ItemContainerGenerator.ContainerFromItem(item);
     }
 
   }

@@ -207,8 +207,7 @@ namespace iPropertyBagExplorer.viewmodel
             _saveIncludeUnknown = _includeUnknown;
         }
         /// <summary>
-        /// Restores the saved flags and raises each Include* property, but not StatusMessages
-        /// directly.
+        /// Restores the saved flags and raises each Include* property and StatusMessages.
         /// </summary>
         internal void RestoreMessageFilter()
         {
@@ -220,7 +219,7 @@ namespace iPropertyBagExplorer.viewmodel
             NotifyPropertyChanged(() => IncludeErrors);
             NotifyPropertyChanged(() => IncludeSuccess);
             NotifyPropertyChanged(() => IncludeUnknown);
-
+            NotifyPropertyChanged(() => StatusMessages);
         }
 
         /// <summary>
@@ -344,7 +343,7 @@ namespace iPropertyBagExplorer.viewmodel
         /// </summary>
         public void Reset()
         {
-            // Unlike ResetCommand, this does not check for a null status object.
+            if (this._objStatus == null) return;
             this._objStatus.Reset();
             this.NotifyPropertyChanged(() => StatusObject);
             this.NotifyPropertyChanged(() => StatusMessages);

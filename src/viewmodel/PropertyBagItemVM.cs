@@ -57,10 +57,11 @@ namespace iPropertyBagExplorer.viewmodel
             {
                 if (value == this._node) return;
                 this._node = value;
+                // The child list is rebuilt from the new node before it is raised.
+                this.CopyChildren();
                 NotifyPropertyChanged(() => Node);
-                // Children is raised but not rebuilt from the new node, so the existing child list
-                // stays as it was.
                 NotifyPropertyChanged(() => Children);
+                NotifyPropertyChanged(() => Containers);
             }
         }
 
@@ -336,6 +337,7 @@ namespace iPropertyBagExplorer.viewmodel
                 if (value == this._ommitXmlNamespaces) return;
                 this._ommitXmlNamespaces = value;
                 NotifyPropertyChanged(() => OmmitXmlNamspaces);
+                NotifyPropertyChanged(() => XmlString);
             }
         }
         /// <summary>
@@ -345,8 +347,7 @@ namespace iPropertyBagExplorer.viewmodel
         {
             get
             {
-                // Output follows OmmitXmlNamspaces, but changing that flag does not raise
-                // XmlString.
+                // Output follows OmmitXmlNamspaces; changing that flag raises XmlString.
                 return this._node == null ? null : _node.ToXmlstring(true, 0, this._ommitXmlNamespaces);
             }
         }

@@ -167,7 +167,13 @@ namespace iPropertyBagExplorer.viewmodel {
             XElement xml = _container.ToXmlElement();
             if (xml == null) {
                 AddErrorMessage("Could not get the root Xml element");
-            } else xml.Save(_exportFilePath);
+            } else {
+                try {
+                    xml.Save(_exportFilePath);
+                } catch (Exception ex) {
+                    AddErrorMessage("Error writing to file: " + ex.Message);
+                }
+            }
         }
 
         private async void ExportToXmlFileString() {

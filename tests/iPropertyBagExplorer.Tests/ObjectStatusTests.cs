@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using dorsato.root;
 using iPropertyBagExplorer.viewmodel;
 using Xunit;
@@ -32,6 +33,23 @@ namespace iPropertyBagExplorer.Tests
         }
 
         [Fact]
+        public void RestoreMessageFilter_AfterExcludeAllMessages_RaisesAndGivesTheSavedMessages()
+        {
+            ObjectStatusVM vm = NewStatusWithMessages(out _);
+            vm.IncludeWarnings = false;
+            foreach (string name in new[] { "SaveMessageFilter", "ExcludeAllMessages" })
+                typeof(ObjectStatusVM).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+            Assert.Empty(vm.StatusMessages);
+            var raised = new List<string>();
+            vm.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            typeof(ObjectStatusVM).GetMethod("RestoreMessageFilter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+
+            Assert.Contains("StatusMessages", raised);
+            Assert.Equal(new[] { "error 1", "error 2", "success" }, vm.StatusMessages.Select(m => m.Message));
+        }
+
+        [Fact]
         public void ResetCommand_EmptiesTheListAndResetsTheTaskStatus()
         {
             ObjectStatusVM vm = NewStatusWithMessages(out iObjectStatus status);
@@ -41,6 +59,7 @@ namespace iPropertyBagExplorer.Tests
 
             Assert.Empty(vm.StatusMessages);
             Assert.Equal(iTaskStatus.initialized, status.Status);
+            new ObjectStatusVM().Reset();
         }
 
         [Fact]

@@ -177,6 +177,9 @@ namespace iPropertyBagExplorer.Tests
             Child(Child(Child(vm.Root, "order"), "x:line"), "x:qty").StringValue = "3";
             vm.ExportToXmlFilePath = path;
             Assert.Equal("3", XDocument.Load(path).Root.Element(XName.Get("line", "urn:x")).Attribute(XName.Get("qty", "urn:x")).Value);
+
+            vm.ExportToXmlFilePath = Path.Combine(_dir, "missing", "export.xml");
+            Assert.StartsWith("Error writing to file", vm.Status.StatusMessages.Single(m => m.Status == iStatusFinal.inError).Message);
         }
 
         [Fact]
@@ -229,8 +232,17 @@ namespace iPropertyBagExplorer.Tests
             PropertyBagItemVM line = Child(Child(vm.Root, "order"), "x:line");
 
             Assert.Equal("<x:line x:qty=\"2\" xmlns:x=\"urn:x\">Pen</x:line>", line.XmlString);
+            var raised = new List<string>();
+            line.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
             line.OmmitXmlNamspaces = true;
             Assert.Equal("<line qty=\"2\">Pen</line>", line.XmlString);
+            Assert.Contains("XmlString", raised);
+        }
+
+        [Fact]
+        public void ApplicationPath_IsTheProgramsFolder()
+        {
+            Assert.True(File.Exists(Path.Combine(dorsato.assemblyInfo.ApplicationVersionInfo.CurrentApplicationPath, "iPropertyBagExplorer.exe")));
         }
 
         [Fact]

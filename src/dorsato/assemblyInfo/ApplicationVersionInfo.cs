@@ -58,7 +58,7 @@ namespace dorsato.assemblyInfo
     {
       get
       {
-        return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        return System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
       }
     }
 
