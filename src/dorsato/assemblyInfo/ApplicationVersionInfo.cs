@@ -93,11 +93,11 @@ namespace dorsato.assemblyInfo
       dtmBase = dtmBase.AddSeconds(Int32.Parse(strVersion[3]) * 2);
 
       //Damit die aktuellen Sommer - und Winterzeit eingerechnet wird.
-      int iJahr = dtmBase.Month;
+      int iMonat = dtmBase.Month;
       bool bolAktuelleSommerZeit;
       // Summer time is judged by calendar month alone, May to October, not by the actual
       // transition days.
-      if (iJahr > 4 && iJahr < 11)  //Aktuell Sommerzeit  
+      if (iMonat > 4 && iMonat < 11)  //Aktuell Sommerzeit  
         bolAktuelleSommerZeit = true;
       else
         bolAktuelleSommerZeit = false;
