@@ -434,7 +434,7 @@ namespace iPropertyBagExplorer.viewmodel
 
     }
 
-    public static class PropertyBagExt2
+    public static class PropertyBagExt
     {
         /// <summary>
         /// Drops the text up to and including the first colon. For example, "xsd:name" gives
