@@ -3,10 +3,10 @@ namespace iPropertyBagExplorer.viewmodel {
     using System.Windows.Controls;
     using System.Windows.Media;
 
-    public static partial class TreeViewitemFinder {
+    public static partial class TreeViewItemFinder {
 
         /// <summary>
-        /// http://stackoverflow.com/questions/183636/how-to-scroll-to-ent-tree-view-item
+        /// http://stackoverflow.com/questions/183636/how-to-scroll-to-an-item-in-a-tree-view
         /// USAGE:
         /// BringTreeViewItemIntoView(treeView, item);
         /// </summary>
@@ -16,7 +16,7 @@ namespace iPropertyBagExplorer.viewmodel {
             // exists before it is brought into view; a top-level item falls back to the tree view
             // itself.
             var itemsControl = BringTreeViewItemIntoView(treeView, item.ParentItem)??(ItemsControl)treeView;
-            return iPropertyBagExplorer.controls.UiTools.BringItemIntoView(itemsControl as ItemsControl, item);
+            return iPropertyBagExplorer.controls.UiTools.BringItemIntoView(itemsControl, item);
         }
 
         private static T FindVisualChild<T>(this Visual visual) where T : Visual {
