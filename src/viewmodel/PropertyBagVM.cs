@@ -60,10 +60,10 @@ namespace iPropertyBagExplorer.viewmodel {
         protected bool _loadingFile = false;
         protected PropertyBagSourceType _bagSourceType = PropertyBagSourceType.Unknown;
         protected string _sourceJsonString = null;
-        private ICommand _exportToXmlCommad = null;
+        private ICommand _exportToXmlCommand = null;
         private ICommand _exportToJsonCommand = null;
-        private ICommand _openFileCommad = null;
-        private ICommand _openFredFileCommad = null;
+        private ICommand _openFileCommand = null;
+        private ICommand _openFredFileCommand = null;
 
         protected bool _isFredResponseFile = false;
         protected bool _exportJson = false;
@@ -535,12 +535,12 @@ namespace iPropertyBagExplorer.viewmodel {
 
         public ICommand ExportToXmlCommand {
             get {
-                if (_exportToXmlCommad == null) {
-                    _exportToXmlCommad = new CommandExecuter(() => {
+                if (_exportToXmlCommand == null) {
+                    _exportToXmlCommand = new CommandExecuter(() => {
                         SelectFile(true);
                     }, () => CanExportToXml());
                 }
-                return _exportToXmlCommad;
+                return _exportToXmlCommand;
             }
         }
 
@@ -573,26 +573,26 @@ namespace iPropertyBagExplorer.viewmodel {
 
         public ICommand OpenFredFileCommand {
             get {
-                if (_openFredFileCommad == null) {
-                    _openFredFileCommad = new CommandExecuter(() => {
+                if (_openFredFileCommand == null) {
+                    _openFredFileCommand = new CommandExecuter(() => {
                         // The flag stays set after the dialog; LoadJsonFile resets it once a JSON
                         // load reaches parsing.
                         _isFredResponseFile = true;
                         OpenFileCommand.Execute(null);
                     }, () => CanOpenFile());
                 }
-                return _openFredFileCommad;
+                return _openFredFileCommand;
             }
         }
 
         public ICommand OpenFileCommand {
             get {
-                if (_openFileCommad == null) {
-                    _openFileCommad = new CommandExecuter(() => {
+                if (_openFileCommand == null) {
+                    _openFileCommand = new CommandExecuter(() => {
                         SelectFile(false);
                     }, () => CanOpenFile());
                 }
-                return _openFileCommad;
+                return _openFileCommand;
             }
         }
 
