@@ -602,18 +602,18 @@ namespace iPropertyBagExplorer.viewmodel {
 
 
         private void SelectFile(bool exportToXml) {
-            OpenFileDialog dialog = new OpenFileDialog();
+            OpenFileDialog openDialog = new OpenFileDialog();
             // Both dialogs are created every time; exportToXml picks which one is shown and read.
-            SaveFileDialog dialog2 = new SaveFileDialog();
-            dialog.FileName = dialog2.FileName = "";
-            dialog.DefaultExt = dialog2.DefaultExt = ".xml";
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            openDialog.FileName = saveDialog.FileName = "";
+            openDialog.DefaultExt = saveDialog.DefaultExt = ".xml";
             if (_exportJson) {
-                dialog.Filter = dialog2.Filter = _fileDlgFilterJson;
+                openDialog.Filter = saveDialog.Filter = _fileDlgFilterJson;
                 // FilterIndex is one-based, so 0 and 1 both select the first filter.
-                dialog.FilterIndex = 0;
+                openDialog.FilterIndex = 0;
             } else {
-                dialog.Filter = dialog2.Filter = _fileDlgFilter;
-                dialog.FilterIndex = 1;
+                openDialog.Filter = saveDialog.Filter = _fileDlgFilter;
+                openDialog.FilterIndex = 1;
             }
             if (!String.IsNullOrEmpty(_bagFilePath)) {
                 try {
@@ -621,16 +621,16 @@ namespace iPropertyBagExplorer.viewmodel {
                     string path = Path.GetDirectoryName(_bagFilePath);
                     // The open dialog starts in the last file's folder unless that is the working
                     // directory; a path that cannot be parsed is ignored.
-                    if (path != current) dialog.InitialDirectory = path;
+                    if (path != current) openDialog.InitialDirectory = path;
                 } catch (Exception) {
                 }
             }
-            dialog2.OverwritePrompt = true;
-            dialog.Title = "Xml Explorer - Open file";
-            dialog2.Title = _exportJson ? "Property bag Explorer - Export to json file" : "Property bag Explorer - Export to Xml file";
-            bool? ok = exportToXml ? dialog2.ShowDialog() : dialog.ShowDialog();
+            saveDialog.OverwritePrompt = true;
+            openDialog.Title = "Xml Explorer - Open file";
+            saveDialog.Title = _exportJson ? "Property bag Explorer - Export to json file" : "Property bag Explorer - Export to Xml file";
+            bool? ok = exportToXml ? saveDialog.ShowDialog() : openDialog.ShowDialog();
             if (ok != true) return;
-            string filePath = exportToXml ? dialog2.FileName : dialog.FileName;
+            string filePath = exportToXml ? saveDialog.FileName : openDialog.FileName;
             if (String.IsNullOrEmpty(filePath)) return;
             if (exportToXml) {
                 ExportToXmlFilePath = filePath;
