@@ -328,7 +328,7 @@ namespace iPropertyBagExplorer.viewmodel {
 
 
         public PropertyBagItemVM FindItem(ObjProperty dataItem, bool expandParentItems) {
-            if (dataItem == null || _rootItem == null || _rootItem==null) return null;
+            if (dataItem == null || _rootItem == null) return null;
             return _rootItem.FindDataItem(dataItem, expandParentItems);
         }
 
