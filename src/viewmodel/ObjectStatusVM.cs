@@ -83,14 +83,14 @@ namespace iPropertyBagExplorer.viewmodel
 
             // The message list event is hooked here, so the list refreshes when messages change
             // outside this view model.
-            SubcribeUnsubscribeToMessageEvents(true);
+            SubscribeUnsubscribeToMessageEvents(true);
         }
 
         /// <summary>
         /// changed subscribes or unsubscribes to the message listwhenever the object changes
         /// </summary>
         /// <param name="subscribe"></param>
-        private void SubcribeUnsubscribeToMessageEvents(bool subscribe)
+        private void SubscribeUnsubscribeToMessageEvents(bool subscribe)
         {
             // Nothing is hooked when the status or its message list is null; the matching
             // unsubscribe is skipped the same way.
@@ -103,7 +103,7 @@ namespace iPropertyBagExplorer.viewmodel
         }
 
         /// <summary>
-        /// the initCurrentStatus object
+        /// the status object
         /// </summary>
         public iObjectStatus StatusObject
         {
@@ -116,9 +116,9 @@ namespace iPropertyBagExplorer.viewmodel
                 if (value == this._objStatus) return;
                 // Unhook from the old status before swapping, else its list keeps this view model
                 // alive and keeps firing into it.
-                SubcribeUnsubscribeToMessageEvents(false);
+                SubscribeUnsubscribeToMessageEvents(false);
                 this._objStatus = value;
-                SubcribeUnsubscribeToMessageEvents(true);
+                SubscribeUnsubscribeToMessageEvents(true);
                 this.NotifyPropertyChanged(() => StatusObject);
             }
         }
@@ -142,7 +142,7 @@ namespace iPropertyBagExplorer.viewmodel
             }
         }
         /// <summary>
-        /// the status messages contained in the initCurrentStatus object
+        /// the status messages contained in the status object
         /// </summary>
         public IList<iStatusMessage> StatusMessages
         {
