@@ -25,7 +25,7 @@ namespace iPropertyBagExplorer.viewmodel
         protected PropertyBagItemVM _parentItem;
         protected List<PropertyBagItemVM> _children = new List<PropertyBagItemVM>();
 
-        protected bool _ommitXmlNamespaces = false;
+        protected bool _omitXmlNamespaces = false;
 
         #endregion
 
@@ -324,19 +324,19 @@ namespace iPropertyBagExplorer.viewmodel
         }
 
         /// <summary>
-        /// Determines whether to ommit xml namespaces in the serialized xml string
+        /// Determines whether to omit xml namespaces in the serialized xml string
         /// </summary>
-        public bool OmmitXmlNamspaces
+        public bool OmitXmlNamespaces
         {
             get
             {
-                return _ommitXmlNamespaces;
+                return _omitXmlNamespaces;
             }
             set
             {
-                if (value == this._ommitXmlNamespaces) return;
-                this._ommitXmlNamespaces = value;
-                NotifyPropertyChanged(() => OmmitXmlNamspaces);
+                if (value == this._omitXmlNamespaces) return;
+                this._omitXmlNamespaces = value;
+                NotifyPropertyChanged(() => OmitXmlNamespaces);
                 NotifyPropertyChanged(() => XmlString);
             }
         }
@@ -347,8 +347,8 @@ namespace iPropertyBagExplorer.viewmodel
         {
             get
             {
-                // Output follows OmmitXmlNamspaces; changing that flag raises XmlString.
-                return this._node == null ? null : _node.ToXmlstring(true, 0, this._ommitXmlNamespaces);
+                // Output follows OmitXmlNamespaces; changing that flag raises XmlString.
+                return this._node == null ? null : _node.ToXmlstring(true, 0, this._omitXmlNamespaces);
             }
         }
 

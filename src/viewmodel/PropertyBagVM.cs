@@ -183,10 +183,10 @@ namespace iPropertyBagExplorer.viewmodel {
 
             // Namespaces are dropped only for this serialization and the previous setting is
             // restored, so the tree view's own XmlString is unaffected.
-            bool cur_ommit = _rootItem.OmmitXmlNamspaces;
-            _rootItem.OmmitXmlNamspaces=true;
+            bool cur_omit = _rootItem.OmitXmlNamespaces;
+            _rootItem.OmitXmlNamespaces=true;
             string xml = "<?xml version=\"1.0\" encoding=\"utf - 8\"?>\r\n" + _rootItem.XmlString;
-            _rootItem.OmmitXmlNamspaces = cur_ommit;
+            _rootItem.OmitXmlNamespaces = cur_omit;
 
             StreamWriter stream = new StreamWriter(_exportFilePath, false, System.Text.Encoding.UTF8);
             await stream.WriteAsync(xml);

@@ -234,7 +234,7 @@ namespace iPropertyBagExplorer.Tests
             Assert.Equal("<x:line x:qty=\"2\" xmlns:x=\"urn:x\">Pen</x:line>", line.XmlString);
             var raised = new List<string>();
             line.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
-            line.OmmitXmlNamspaces = true;
+            line.OmitXmlNamespaces = true;
             Assert.Equal("<line qty=\"2\">Pen</line>", line.XmlString);
             Assert.Contains("XmlString", raised);
         }
