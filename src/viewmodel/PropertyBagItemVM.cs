@@ -266,7 +266,7 @@ namespace iPropertyBagExplorer.viewmodel
             get
             {
                 // Attributes are never shown as containers, even if they have children.
-                return (this._children != null && this._children.Count > 0 && !IsXmlAttribute) ? true : false;
+                return this._children != null && this._children.Count > 0 && !IsXmlAttribute;
             }
         }
 
@@ -281,7 +281,7 @@ namespace iPropertyBagExplorer.viewmodel
             {
                 // True when the node has a child bag, even an empty one, unlike IsContainer, which
                 // needs at least one child.
-                return (this._node != null && this._node.Children != null ? true : false);
+                return this._node != null && this._node.Children != null;
             }
         }
 
