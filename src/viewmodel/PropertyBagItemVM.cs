@@ -45,7 +45,7 @@ namespace iPropertyBagExplorer.viewmodel
         }
         #endregion
 
-        #region Propertie
+        #region Properties
 
         public ObjProperty Node
         {
