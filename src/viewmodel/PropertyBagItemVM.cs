@@ -348,7 +348,7 @@ namespace iPropertyBagExplorer.viewmodel
             get
             {
                 // Output follows OmitXmlNamespaces; changing that flag raises XmlString.
-                return this._node == null ? null : _node.ToXmlstring(true, 0, this._omitXmlNamespaces);
+                return this._node == null ? null : _node.ToXmlString(true, 0, this._omitXmlNamespaces);
             }
         }
 

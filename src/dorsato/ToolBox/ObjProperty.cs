@@ -93,7 +93,7 @@ namespace dorsato.ToolBox
         /// The property as XML text: an attribute as name="value", else an element, indented by
         /// level steps when indent is set; omitNamespaces drops prefixes and xmlns declarations.
         /// </summary>
-        public string ToXmlstring(bool indent, int level, bool omitNamespaces)
+        public string ToXmlString(bool indent, int level, bool omitNamespaces)
         {
             if (IsXmlAttribute)
             {
